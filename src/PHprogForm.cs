@@ -15,6 +15,67 @@ namespace PHprogrammer
 {
     public partial class PHprogForm : Form
     {
+        // device link: FTDI D2XX when it opens, else the first COM port whose board answers
+        FTDI myFtdiDevice = new FTDI();
+        SerialPort myserialPort = new SerialPort();
+        bool D2XX_mode, polling_enabled, link_ok;
+        byte[] cmdbuff = new byte[16];              // header 0-4, parameters 5-15
+        byte[] cmd_HScamTimer = new byte[16];
+        byte[] statusbuff = new byte[32];           // the status reply the board sends to every command
+        byte[] RxBytes = new byte[32768];           // one capture: 16384 samples
+        uint nBytesAvailable, nBytesRead;
+        // PH-Bp mode bytes in cbProgMode order: bipolar, single, dual output, parallel, then the two WireBonding modes
+        byte[] PH_Bp_Modes_Write = { 0x10, 0x11, 0x12, 0x13, 0x14, 0x15 };
+        bool PH_Bp;
+        int PH_Bp_ActMode = -1;
+        double Ipick_setting1, Ihold_setting1, Tpick_setting1, Ipick_setting2, Ihold_setting2, Tpick_setting2;
+        double T_rise1, Ipick_meas1, DutyPick1, Ihold_meas1, DutyHold1;
+        double T_rise2, Ipick_meas2, DutyPick2, Ihold_meas2, DutyHold2;
+        bool AllOk, AllOk1, AllOk2, HScamWired, HScamTimerLetsStop;
+        int DisconnectCnt, HSerrCnt;
+
+        // graph: glength plot points, each gxstep raw samples apart
+        const int glength = 1000;
+        const int gheight = 220;
+        const int gx0 = 40;
+        const int gy0 = gheight + 20;
+        float gymax, gymul = 1, gxstep = 1;
+        int gxcut, hold_pos, hold_pos1, hold_pos2, samples_cnt, cnt2s;
+        // gxstep stays under 32.8 (hold_pos < 16384), so k + 3 < 32768
+        ushort[,] Samples = new ushort[2, 32768];
+        float[,] xlsx_data = new float[2, glength];
+        Point[] gPoints = new Point[glength];
+        bool graph_data_ready1, graph_data_ready2, Graph_On, graph2dir_on, graph2dir_neg, graph2dir_lets_start_neg;
+        Bitmap MyBmp;
+        Graphics BmpGraph, PGraph;
+        Color Bg = Color.White;
+        Pen pen_axes = new Pen(Color.Black), pen_hold = new Pen(Color.Orange), pen_TmarkMin = new Pen(Color.Gray);
+        Pen pen_curve_OK1 = new Pen(Color.Green), pen_curve_OK2 = new Pen(Color.Blue), pen_curve_FAIL = new Pen(Color.Red);
+        Brush axeBrush = Brushes.Black, holdBrush = Brushes.Orange;
+        Font myFont = new Font("Arial", 8);
+        string Export_filename;
+        string PHresultsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "PHresults") + Path.DirectorySeparatorChar;
+        string PHpck = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PHpck.png");
+        bool is_image;
+
+        // cyclic test
+        System.Timers.Timer CycleTimer;
+        int cyclecnt;
+        bool cycle_is_on, cycle_phase_on, cycle_positive;
+
+        public PHprogForm()
+        {
+            InitializeComponent();
+            MyBmp = new Bitmap(PanelGraph.Width, PanelGraph.Height);
+            BmpGraph = Graphics.FromImage(MyBmp);
+            BmpGraph.Clear(Bg);
+            PGraph = PanelGraph.CreateGraphics();
+            Directory.CreateDirectory(PHresultsPath);
+            if (!InitFTDIConnection())
+                ScanCOMports();
+            Timer1.Start();
+        }
+
         private void enable_PHcontrols()
         {
             // Enable (Visible) PROG/HOLD controlls.
@@ -432,12 +493,12 @@ namespace PHprogrammer
                         if (nBytesRead == 32768)
                         {
                             samples_cnt = (int)nBytesRead / 2;
+                            hold_pos = 0;
                             if (!graph2dir_neg)
                             {
                                 graph_data_ready1 = true;
                                 gymax = 0;
                                 gymul = 1;
-                                hold_pos = 0;
                             }
                             else
                                 graph_data_ready2 = true;
@@ -480,10 +541,13 @@ namespace PHprogrammer
                                 else
                                     gxstep = (float)gxcut / (float)glength;
                             }
-                            // This turns hold_pos from a raw sample index into a plot x offset. In
-                            // the reverse pass it rescales whatever hold_pos was left by the
-                            // forward pass.
+                            // This turns hold_pos from a raw sample index into a plot x offset,
+                            // kept for the export of each pass.
                             hold_pos = (int)(hold_pos / gxstep);
+                            if (graph2dir_neg)
+                                hold_pos2 = hold_pos;
+                            else
+                                hold_pos1 = hold_pos;
                             Stop(100);
                             DrawPHgraph();
                             // In a two-direction run the first (forward) pass only sets a flag.
@@ -615,7 +679,8 @@ namespace PHprogrammer
                     }
                 }
            
-                // The pass/fail colour comes from AllOk, which this file only reads.
+                // The pass/fail colour: every curve shown passed on the board.
+                AllOk = AllOk1 && (AllOk2 || !graph_data_ready2);
                 if (AllOk)
                     BmpGraph.DrawLines(pen_curve_OK1, gPoints);
                 else
@@ -956,5 +1021,165 @@ namespace PHprogrammer
         }
 
 
+    
+
+        #region device_link
+        /// <summary>
+        /// Sends one command frame and reads the board's status reply. Returns 0 when a valid
+        /// reply came, 1 when the port is closed or the write or read failed, 2 for a bad reply.
+        /// </summary>
+        private int sendcmd(char cmd, ref byte[] buff)
+        {
+            // header: sync 0x55 0xAA, command letter, frame length, sum of the parameters
+            buff[0] = 0x55;
+            buff[1] = 0xAA;
+            buff[2] = (byte)cmd;
+            buff[3] = (byte)buff.Length;
+            buff[4] = 0;
+            for (int i = 5; i < buff.Length; i++)
+                buff[4] += buff[i];
+            uint n = 0;
+            int err = 0;
+            try
+            {
+                if (!D2XX_mode)
+                {
+                    myserialPort.Write(buff, 0, buff.Length);
+                    while (n < statusbuff.Length)
+                        n += (uint)myserialPort.Read(statusbuff, (int)n, statusbuff.Length - (int)n);
+                }
+                else if (myFtdiDevice.Write(buff, buff.Length, ref n) != FTDI.FT_STATUS.FT_OK || n != buff.Length)
+                    err = 1;
+                else
+                    myFtdiDevice.Read(statusbuff, (uint)statusbuff.Length, ref n);
+            }
+            catch (Exception)   // closed port, failed write or read timeout
+            {
+                err = 1;
+            }
+            if (err == 0 && !parse_status(cmd, n))
+                err = 2;
+            if (err != 0 && link_ok)
+            {
+                DisconnectCnt++;
+                lDisconnectCnt.Text = DisconnectCnt.ToString();
+                lDisconnectCnt.Visible = true;
+                disable_PHbuttons();
+            }
+            link_ok = err == 0;
+            return err;
+        }
+
+        private bool parse_status(char cmd, uint n)
+        {
+            byte[] s = statusbuff;
+            byte sum = 0;
+            for (int i = 0; i < 31; i++)
+                sum += s[i];
+            if (n != s.Length || s[0] != 0xAA || s[1] != 0x55 || s[2] != (byte)cmd || s[31] != sum)
+                return false;
+            int mode = Array.IndexOf(PH_Bp_Modes_Write, s[4]);
+            bool changed = PH_Bp != (s[3] == 1) || PH_Bp_ActMode != mode;
+            PH_Bp = s[3] == 1;
+            PH_Bp_ActMode = mode;
+            tb_Vin.Text = (s[6] / 10.0).ToString("N1") + " V";
+            if (PH_Bp)
+                lIlimitRead.Text = "I limit: " + s[5] + " A";
+            Ipick_setting1 = s[7] / 10.0;
+            Ihold_setting1 = s[8] / 10.0;
+            Tpick_setting1 = s[9] * 2;
+            Ipick_setting2 = s[10] / 10.0;
+            Ihold_setting2 = s[11] / 10.0;
+            Tpick_setting2 = s[12] * 2;
+            lMeas1.Text = parse_meas(s, 13, out T_rise1, out Ipick_meas1, out DutyPick1, out Ihold_meas1, out DutyHold1, out AllOk1);
+            lMeas2.Text = parse_meas(s, 20, out T_rise2, out Ipick_meas2, out DutyPick2, out Ihold_meas2, out DutyHold2, out AllOk2);
+            HScamWired = (s[27] & 1) != 0;
+            if ((s[27] & 2) != 0)
+            {
+                HSerrCnt++;
+                lHScamErr.Text = HSerrCnt.ToString();
+            }
+            if (!link_ok || changed)
+                enable_PHcontrols();
+            if (!link_ok)
+            {
+                // on connect the setting controls show what the board holds
+                udIpick1.Value = (decimal)Ipick_setting1;
+                udIhold1.Value = (decimal)Ihold_setting1;
+                udTpick1.Value = (decimal)Tpick_setting1;
+                udIpick2.Value = (decimal)Ipick_setting2;
+                udIhold2.Value = (decimal)Ihold_setting2;
+                udTpick2.Value = (decimal)Tpick_setting2;
+                if (PH_Bp && mode < cbProgMode.Items.Count)
+                {
+                    cbProgMode.SelectedIndex = mode;
+                    cbIlimit.SelectedIndex = s[5] - 18;
+                }
+            }
+            return true;
+        }
+
+        // One channel's measurements of its last pulse, at byte o of the status reply.
+        private string parse_meas(byte[] s, int o, out double T_rise, out double Ipick_meas, out double DutyPick,
+            out double Ihold_meas, out double DutyHold, out bool ok)
+        {
+            T_rise = (s[o] << 8 | s[o + 1]) / 10.0;
+            Ipick_meas = s[o + 2] / 10.0;
+            DutyPick = s[o + 3];
+            Ihold_meas = s[o + 4] / 10.0;
+            DutyHold = s[o + 5];
+            ok = s[o + 6] == 1;
+            return "T-rise " + T_rise + " ms\r\nI-pick " + Ipick_meas + " A, duty " + DutyPick + " %\r\nI-hold " +
+                Ihold_meas + " A, duty " + DutyHold + " %\r\n" + (ok ? "OK" : "Fail");
+        }
+
+        private bool InitFTDIConnection()
+        {
+            if (myFtdiDevice.IsOpen)
+                myFtdiDevice.Close();
+            D2XX_mode = myFtdiDevice.OpenByIndex(0) == FTDI.FT_STATUS.FT_OK;
+            polling_enabled = D2XX_mode;
+            if (!D2XX_mode)
+                return false;
+            myFtdiDevice.SetTimeouts(300, 300);
+            return sendcmd('R', ref cmdbuff) == 0;
+        }
+
+        private void ScanCOMports()
+        {
+            D2XX_mode = false;
+            polling_enabled = false;
+            if (myserialPort.IsOpen)
+                myserialPort.Close();
+            myserialPort.BaudRate = 115200;
+            myserialPort.ReadTimeout = 300;
+            myserialPort.ReadBufferSize = 65536;    // room for a whole capture
+            foreach (string port in SerialPort.GetPortNames())
+            {
+                try
+                {
+                    myserialPort.PortName = port;
+                    myserialPort.Open();
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                if (sendcmd('R', ref cmdbuff) == 0)
+                {
+                    polling_enabled = true;
+                    return;
+                }
+                myserialPort.Close();
+            }
+            testmsg("No PH board answers: connect it and press Reconnect");
+            disable_PHbuttons();
+        }
+
+        private void testmsg(string msg)
+        {
+            lMsg.Text = msg;
+        }
+        #endregion
     }
 }
