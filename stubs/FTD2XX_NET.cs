@@ -114,7 +114,9 @@ namespace FTD2XX_NET
                     pulse(ch);
                     break;
                 case 'P':
+                    // outside dual mode both channel codes drive the one output
                     output[ch] = false;
+                    output[3 - ch] &= settings[3] == DualMode;
                     break;
                 case 'G':
                     capture = pulse(ch);
