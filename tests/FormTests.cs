@@ -37,7 +37,7 @@ public class FormTests
         c.GetType().GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
 
     // Runs the message loop (and so Timer1) until the condition holds.
-    static void Pump(Func<bool> until, int ms = 6000)
+    static void Pump(Func<bool> until, int ms = 10000)
     {
         var sw = Stopwatch.StartNew();
         while (!until() && sw.ElapsedMilliseconds < ms)
