@@ -213,6 +213,7 @@ public class FormTests
             float rising = data[0, 10];
             Func<int> marked = () => Enumerable.Range(41, 490).Count(x => bmp.GetPixel(x, 10).ToArgb() != Color.White.ToArgb());
             Assert.Equal(0, marked());
+            Assert.Equal(Color.Green.ToArgb(), bmp.GetPixel(300, 40).ToArgb());   // the 4 A plateau, drawn as passed
             C<CheckBox>(form, "cSmoothing").Checked = true;
             Assert.True(data[0, 10] > rising);
             C<NumericUpDown>(form, "udTmark1").Value = 10;
