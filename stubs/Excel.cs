@@ -7,8 +7,9 @@ using ClosedXML.Excel;
 namespace Infragistics.Documents.Excel
 {
     public enum WorkbookFormat { Excel2007 }
-    public enum HorizontalCellAlignment { Left, Center, Right }
-    public enum CellBorderLineStyle { None, Thin, Thick }
+    // the names match ClosedXML's XLAlignmentHorizontalValues and XLBorderStyleValues
+    public enum HorizontalCellAlignment { Right }
+    public enum CellBorderLineStyle { Thick }
 
     public class Workbook
     {
@@ -121,12 +122,12 @@ namespace Infragistics.Documents.Excel
 
         public HorizontalCellAlignment Alignment
         {
-            set { style.Alignment.Horizontal = value == HorizontalCellAlignment.Right ? XLAlignmentHorizontalValues.Right : value == HorizontalCellAlignment.Center ? XLAlignmentHorizontalValues.Center : XLAlignmentHorizontalValues.Left; }
+            set { style.Alignment.Horizontal = (XLAlignmentHorizontalValues)System.Enum.Parse(typeof(XLAlignmentHorizontalValues), value.ToString()); }
         }
 
         public CellBorderLineStyle BottomBorderStyle
         {
-            set { style.Border.BottomBorder = value == CellBorderLineStyle.Thick ? XLBorderStyleValues.Thick : value == CellBorderLineStyle.Thin ? XLBorderStyleValues.Thin : XLBorderStyleValues.None; }
+            set { style.Border.BottomBorder = (XLBorderStyleValues)System.Enum.Parse(typeof(XLBorderStyleValues), value.ToString()); }
         }
 
         public CellFont Font => new CellFont(style.Font);
