@@ -530,6 +530,7 @@ namespace PHprogrammer
             CycleTimer.Interval = 50;
             CycleTimer.Elapsed += new System.Timers.ElapsedEventHandler(CycleTimer_Elapsed_Event);
             CycleTimer.AutoReset = false;
+            CycleTimer.SynchronizingObject = this;      // the handler runs on the form's thread
 
             gbTest.Enabled = false;
             lCycleStatus.Text = "Cyclic test Runing";
@@ -538,7 +539,7 @@ namespace PHprogrammer
         }
         void bCycleStop_Click(object sender, System.EventArgs e)
         {
-            CycleTimer.Stop();
+            CycleTimer?.Stop();
             cycle_is_on = false;
             Stop(1);
             gbTest.Enabled = true;
@@ -546,6 +547,8 @@ namespace PHprogrammer
         }
         private void CycleTimer_Elapsed_Event(System.Object source, System.Timers.ElapsedEventArgs e)
         {
+            if (!cycle_is_on)
+                return;
             if (cycle_phase_on)
             {
                 CycleTimer.Interval = (double)(udCycleToff.Value * 1000);

@@ -959,6 +959,7 @@ namespace PHprogrammer
             if (is_image)
             {
                 panel_Img.Visible = false;
+                panel_Img.BackgroundImage.Dispose();    // frees the picture and its file
                 panel_Img.BackgroundImage = null;
                 panel_Img.SendToBack();
                 is_image = false;

@@ -296,8 +296,12 @@ public class FormTests
         using (var form = Open())
         {
             Click(form, "bT_Bipolar");
+            Click(form, "bCycleStop");                  // stop before any start
             var count = C<Label>(form, "lCycleCount");
             var status = C<Label>(form, "lCycleStatus");
+            var ui = Thread.CurrentThread;
+            bool offThread = false;
+            count.TextChanged += (s, e) => offThread |= Thread.CurrentThread != ui;
             C<NumericUpDown>(form, "udCycleTon").Value = 0.1M;
             C<NumericUpDown>(form, "udCycleToff").Value = 0.1M;
             C<NumericUpDown>(form, "udMaxCycles").Value = 3;
@@ -305,6 +309,7 @@ public class FormTests
             Assert.False(C<GroupBox>(form, "gbTest").Enabled);
             Pump(() => status.Text == "Cyclic test stopped");
             Assert.Equal("3", count.Text);
+            Assert.False(offThread);                    // the count is shown from the form's thread
             Assert.True(C<GroupBox>(form, "gbTest").Enabled);
             Assert.False(board.output[1] || board.output[2]);
             Raise(count, "OnDoubleClick", EventArgs.Empty);
@@ -317,6 +322,14 @@ public class FormTests
             Assert.Equal("Cyclic test stopped", status.Text);
             Thread.Sleep(200);
             Assert.Equal("1", count.Text);
+
+            // Stop comes after the timer elapsed but before its handler ran: no cycle follows
+            Click(form, "bCycleStart");
+            Thread.Sleep(200);
+            Click(form, "bCycleStop");
+            Pump(() => false, 500);
+            Assert.Equal("0", count.Text);
+            Assert.False(board.output[1]);
         }
     }
 
