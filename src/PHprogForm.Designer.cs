@@ -219,7 +219,7 @@ namespace PHprogrammer
             this.cSmoothing.Location = new System.Drawing.Point(450, 157);
             this.cSmoothing.Size = new System.Drawing.Size(155, 24);
             this.cSmoothing.Text = "Average 4 samples";
-            this.cSmoothing.CheckedChanged += new System.EventHandler(this.cAvg4smp_CheckedChanged);
+            this.cSmoothing.CheckedChanged += new System.EventHandler(this.cSmoothing_CheckedChanged);
             this.cXlsxEn.Location = new System.Drawing.Point(450, 182);
             this.cXlsxEn.Size = new System.Drawing.Size(155, 24);
             this.cXlsxEn.Text = "Export .xlsx";
@@ -592,7 +592,7 @@ namespace PHprogrammer
         {
             DrawPHgraph();
         }
-        void cAvg4smp_CheckedChanged(object sender, System.EventArgs e)
+        void cSmoothing_CheckedChanged(object sender, System.EventArgs e)
         {
             DrawPHgraph();
         }
