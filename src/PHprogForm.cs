@@ -530,7 +530,7 @@ namespace PHprogrammer
                                 // and with gheight 220 that gives gymul 0.5.
                                 gymax *= 1.10f;                      // 10% between tip and graph maximum height
                                 if (gymax > 1)                              // 1 Sample=25mA        40 samples are 1A
-                                    gymul = (float)gheight / gymax;
+                                    gymul = gheight / gymax;
                                 // The time axis spans twice the hold position. If that fits in
                                 // glength points, each point is one raw sample. Otherwise samples
                                 // are skipped. For example, hold_pos 1500 gives gxcut 3000, and
@@ -539,7 +539,7 @@ namespace PHprogrammer
                                 if (gxcut < glength)
                                     gxstep = 1.0f;                         // 65us steps
                                 else
-                                    gxstep = (float)gxcut / (float)glength;
+                                    gxstep = (float)gxcut / glength;
                             }
                             // This turns hold_pos from a raw sample index into a plot x offset,
                             // kept for the export of each pass.
@@ -1010,7 +1010,7 @@ namespace PHprogrammer
 
         private void trDuty_Scroll(object sender, EventArgs e)
         {
-            ltrDuty.Text = ((byte)trDuty.Value).ToString();
+            ltrDuty.Text = trDuty.Value.ToString();
             cmdbuff[5] = 3;
             // Sub-command 3 sets the test duty. The byte at index 6 selects channel 2 when the
             // checkbox is checked, otherwise 1.
