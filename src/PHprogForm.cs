@@ -486,11 +486,11 @@ namespace PHprogrammer
                         {
                             nBytesRead = 0;
                             if (myserialPort.IsOpen)
-                                nBytesRead = (uint)myserialPort.Read(RxBytes, 0, 32768);
+                                nBytesRead = (uint)myserialPort.Read(RxBytes, 0, RxBytes.Length);
                         }
                         // The capture counts only if exactly 32768 bytes (16384 samples) arrive.
                         // Anything less is reported as lost and nothing is plotted or exported.
-                        if (nBytesRead == 32768)
+                        if (nBytesRead == RxBytes.Length)
                         {
                             samples_cnt = (int)nBytesRead / 2;
                             hold_pos = 0;
@@ -778,7 +778,7 @@ namespace PHprogrammer
             workbook.Worksheets[0].Rows[row].Cells[2].CellFormat.BottomBorderStyle = CellBorderLineStyle.Thick;
             workbook.Worksheets[0].Rows[row].Cells[3].CellFormat.BottomBorderStyle = CellBorderLineStyle.Thick;
             workbook.Worksheets[0].Rows[row].Cells[4].CellFormat.BottomBorderStyle = CellBorderLineStyle.Thick;
-            workbook.Worksheets[0].Rows[row].Cells[5].CellFormat.BottomBorderStyle = CellBorderLineStyle.Thick;
+            workbook.Worksheets[0].Rows[row].Cells[column].CellFormat.BottomBorderStyle = CellBorderLineStyle.Thick;
 
 
             workbook.Worksheets[0].Rows[row].Cells[column].Value = "Filename";
@@ -867,7 +867,7 @@ namespace PHprogrammer
 
             // This writes 1000 rows, matching the glength plot points that xlsx_data was filled
             // for. Row 0 is the header.
-            for (int i = 0; i < 1000; i++)
+            for (int i = 0; i < glength; i++)
             {
                 workbook.Worksheets[0].Rows[i + 1].Cells[0].Value = i;
                 workbook.Worksheets[0].Rows[i + 1].Cells[1].Value = i * 0.065d * gxstep;
