@@ -27,10 +27,10 @@ public class FormTests
         return form;
     }
 
-    static T C<T>(PHprogForm form, string name) =>
+    static T Field<T>(PHprogForm form, string name) =>
         (T)typeof(PHprogForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
-    static void Click(PHprogForm form, string name) => C<Button>(form, name).PerformClick();
+    static void Click(PHprogForm form, string name) => Field<Button>(form, name).PerformClick();
 
     // Raises a control's event as the user would, through its protected On... method.
     static void Raise(Control c, string on, EventArgs e) =>
@@ -50,14 +50,14 @@ public class FormTests
     // Captures with exports on and returns the new .xlsx and .png of this preset name.
     static string[] Capture(PHprogForm form, string button, string preset)
     {
-        C<TextBox>(form, "tbPresetName").Text = preset;
-        C<CheckBox>(form, "cXlsxEn").Checked = true;
-        C<CheckBox>(form, "cPNGexport").Checked = true;
-        string dir = C<string>(form, "PHresultsPath");
+        Field<TextBox>(form, "tbPresetName").Text = preset;
+        Field<CheckBox>(form, "cXlsxEn").Checked = true;
+        Field<CheckBox>(form, "cPNGexport").Checked = true;
+        string dir = Field<string>(form, "PHresultsPath");
         foreach (string f in Directory.GetFiles(dir, preset + "_*"))
             File.Delete(f);
         Click(form, button);
-        Pump(() => Directory.GetFiles(dir, preset + "_*").Length == 2 || C<Label>(form, "lMsg").Text.Contains("lost"));
+        Pump(() => Directory.GetFiles(dir, preset + "_*").Length == 2 || Field<Label>(form, "lMsg").Text.Contains("lost"));
         return Directory.GetFiles(dir, preset + "_*").OrderBy(f => f).ToArray();
     }
 
@@ -71,17 +71,17 @@ public class FormTests
         using (var form = Open())
         {
             Click(form, "bT_Bipolar");
-            Assert.True(C<Button>(form, "bWrite").Enabled);
-            Assert.Equal("24.0 V", C<TextBox>(form, "tb_Vin").Text);
-            Assert.Equal("I limit: 21 A", C<Label>(form, "lIlimitRead").Text);
-            Assert.True(C<Button>(form, "bStartNeg").Visible);
-            Assert.False(C<GroupBox>(form, "gbSetingsCh2").Visible);
+            Assert.True(Field<Button>(form, "bWrite").Enabled);
+            Assert.Equal("24.0 V", Field<TextBox>(form, "tb_Vin").Text);
+            Assert.Equal("I limit: 21 A", Field<Label>(form, "lIlimitRead").Text);
+            Assert.True(Field<Button>(form, "bStartNeg").Visible);
+            Assert.False(Field<GroupBox>(form, "gbSetingsCh2").Visible);
         }
         using (var form = Open())
         {
-            Assert.Equal(4.0M, C<NumericUpDown>(form, "udIpick1").Value);
-            Assert.Equal(60M, C<NumericUpDown>(form, "udTpick1").Value);
-            Assert.Equal(0, C<ComboBox>(form, "cbProgMode").SelectedIndex);
+            Assert.Equal(4.0M, Field<NumericUpDown>(form, "udIpick1").Value);
+            Assert.Equal(60M, Field<NumericUpDown>(form, "udTpick1").Value);
+            Assert.Equal(0, Field<ComboBox>(form, "cbProgMode").SelectedIndex);
         }
     }
 
@@ -90,24 +90,24 @@ public class FormTests
     {
         using (var form = Open())
         {
-            C<ComboBox>(form, "cbProgMode").SelectedIndex = 2;
-            C<ComboBox>(form, "cbIlimit").SelectedIndex = 1;
-            C<NumericUpDown>(form, "udIpick1").Value = 5.5M;
-            C<NumericUpDown>(form, "udIpick2").Value = 3.5M;
-            C<NumericUpDown>(form, "udIhold2").Value = 0.8M;
-            C<NumericUpDown>(form, "udTpick2").Value = 100;
+            Field<ComboBox>(form, "cbProgMode").SelectedIndex = 2;
+            Field<ComboBox>(form, "cbIlimit").SelectedIndex = 1;
+            Field<NumericUpDown>(form, "udIpick1").Value = 5.5M;
+            Field<NumericUpDown>(form, "udIpick2").Value = 3.5M;
+            Field<NumericUpDown>(form, "udIhold2").Value = 0.8M;
+            Field<NumericUpDown>(form, "udTpick2").Value = 100;
             Click(form, "bWrite");
-            Assert.True(C<GroupBox>(form, "gbSetingsCh2").Visible);
-            Assert.Equal("I limit: 19 A", C<Label>(form, "lIlimitRead").Text);
+            Assert.True(Field<GroupBox>(form, "gbSetingsCh2").Visible);
+            Assert.Equal("I limit: 19 A", Field<Label>(form, "lIlimitRead").Text);
         }
         using (var form = Open())
         {
-            Assert.Equal(5.5M, C<NumericUpDown>(form, "udIpick1").Value);
-            Assert.Equal(3.5M, C<NumericUpDown>(form, "udIpick2").Value);
-            Assert.Equal(0.8M, C<NumericUpDown>(form, "udIhold2").Value);
-            Assert.Equal(100M, C<NumericUpDown>(form, "udTpick2").Value);
-            Assert.Equal(2, C<ComboBox>(form, "cbProgMode").SelectedIndex);
-            Assert.Equal(1, C<ComboBox>(form, "cbIlimit").SelectedIndex);
+            Assert.Equal(5.5M, Field<NumericUpDown>(form, "udIpick1").Value);
+            Assert.Equal(3.5M, Field<NumericUpDown>(form, "udIpick2").Value);
+            Assert.Equal(0.8M, Field<NumericUpDown>(form, "udIhold2").Value);
+            Assert.Equal(100M, Field<NumericUpDown>(form, "udTpick2").Value);
+            Assert.Equal(2, Field<ComboBox>(form, "cbProgMode").SelectedIndex);
+            Assert.Equal(1, Field<ComboBox>(form, "cbIlimit").SelectedIndex);
         }
     }
 
@@ -116,7 +116,7 @@ public class FormTests
     {
         using (var form = Open())
         {
-            var tpick = C<NumericUpDown>(form, "udTpick1");
+            var tpick = Field<NumericUpDown>(form, "udTpick1");
             tpick.Value = 41;
             form.ValidateChildren();
             Assert.Equal(42M, tpick.Value);
@@ -130,14 +130,14 @@ public class FormTests
     {
         using (var form = Open())
         {
-            C<FTDI>(form, "myFtdiDevice").Close();     // the cable is pulled
+            Field<FTDI>(form, "myFtdiDevice").Close();     // the cable is pulled
             Click(form, "bStart1");
-            var count = C<Label>(form, "lDisconnectCnt");
+            var count = Field<Label>(form, "lDisconnectCnt");
             Assert.True(count.Visible);
             Assert.Equal("1", count.Text);
-            Assert.False(C<Button>(form, "bWrite").Enabled);
+            Assert.False(Field<Button>(form, "bWrite").Enabled);
             Click(form, "bReconnect");
-            Assert.True(C<Button>(form, "bWrite").Enabled);
+            Assert.True(Field<Button>(form, "bWrite").Enabled);
             Raise(count, "OnClick", EventArgs.Empty);
             Assert.False(count.Visible);
         }
@@ -190,13 +190,13 @@ public class FormTests
     {
         using (var form = Open())
         {
-            C<TextBox>(form, "tbPresetName").Text = "G3";
+            Field<TextBox>(form, "tbPresetName").Text = "G3";
             Click(form, "bGraph");
             uint n = 0;
-            C<FTDI>(form, "myFtdiDevice").Read(new byte[100], 100, ref n);   // 100 bytes lost on the way
+            Field<FTDI>(form, "myFtdiDevice").Read(new byte[100], 100, ref n);   // 100 bytes lost on the way
             string[] files = Capture(form, "bGraph", "G3");
             Assert.Empty(files);
-            Assert.Equal("Err! USB Graph data lost, Samples=16334", C<Label>(form, "lMsg").Text);
+            Assert.Equal("Err! USB Graph data lost, Samples=16334", Field<Label>(form, "lMsg").Text);
         }
     }
 
@@ -207,16 +207,16 @@ public class FormTests
         {
             Click(form, "bT_Bipolar");
             Click(form, "bGraph");
-            Pump(() => C<bool>(form, "graph_data_ready1"));
-            var data = C<float[,]>(form, "xlsx_data");
-            var bmp = C<Bitmap>(form, "MyBmp");
+            Pump(() => Field<bool>(form, "graph_data_ready1"));
+            var data = Field<float[,]>(form, "xlsx_data");
+            var bmp = Field<Bitmap>(form, "MyBmp");
             float rising = data[0, 10];
             Func<int> marked = () => Enumerable.Range(41, 490).Count(x => bmp.GetPixel(x, 10).ToArgb() != Color.White.ToArgb());
             Assert.Equal(0, marked());
             Assert.Equal(Color.Green.ToArgb(), bmp.GetPixel(300, 40).ToArgb());   // the 4 A plateau, drawn as passed
-            C<CheckBox>(form, "cSmoothing").Checked = true;
+            Field<CheckBox>(form, "cSmoothing").Checked = true;
             Assert.True(data[0, 10] > rising);
-            C<NumericUpDown>(form, "udTmark1").Value = 10;
+            Field<NumericUpDown>(form, "udTmark1").Value = 10;
             Assert.Equal(1, marked());
         }
     }
@@ -229,7 +229,7 @@ public class FormTests
             Click(form, "bT_Bipolar");
             Click(form, "bStart1");
             Assert.True(board.output[1]);
-            Assert.Contains("I-pick 4 A", C<Label>(form, "lMeas1").Text);
+            Assert.Contains("I-pick 4 A", Field<Label>(form, "lMeas1").Text);
             Click(form, "bStop1");
             Assert.False(board.output[1]);
             Click(form, "bStart2");
@@ -253,16 +253,16 @@ public class FormTests
         {
             Click(form, "bT_Dual");
             Assert.Equal(new byte[] { 40, 10, 30, 0x12, 40, 10, 30, 21 }, board.settings);
-            Assert.True(C<GroupBox>(form, "gbMeasCh2").Visible);
-            Assert.Equal("Start1", C<Button>(form, "bStart1").Text);
+            Assert.True(Field<GroupBox>(form, "gbMeasCh2").Visible);
+            Assert.Equal("Start1", Field<Button>(form, "bStart1").Text);
             Click(form, "bT_Paralel");
             Assert.Equal(0x13, board.settings[3]);
-            Assert.False(C<GroupBox>(form, "gbMeasCh2").Visible);
-            Assert.False(C<Button>(form, "bStartNeg").Visible);
+            Assert.False(Field<GroupBox>(form, "gbMeasCh2").Visible);
+            Assert.False(Field<Button>(form, "bStartNeg").Visible);
             Click(form, "bT_Bipolar");
             Assert.Equal(0x10, board.settings[3]);
-            Assert.True(C<Button>(form, "bStartNeg").Visible);
-            Assert.Equal("Start+", C<Button>(form, "bStart1").Text);
+            Assert.True(Field<Button>(form, "bStartNeg").Visible);
+            Assert.Equal("Start+", Field<Button>(form, "bStart1").Text);
         }
     }
 
@@ -274,15 +274,15 @@ public class FormTests
             Click(form, "bT_Bipolar");
             Click(form, "bTest1");
             Assert.Equal(1, board.test);
-            C<CheckBox>(form, "cBpNeg_Ch2").Checked = true;
-            var duty = C<TrackBar>(form, "trDuty");
+            Field<CheckBox>(form, "cBpNeg_Ch2").Checked = true;
+            var duty = Field<TrackBar>(form, "trDuty");
             duty.Value = 40;
             Click(form, "bTest2");
             Assert.Equal(new byte[] { 2, 2, 40 }, new[] { board.test, board.test_channel, board.test_duty });
             duty.Value = 55;
             Raise(duty, "OnScroll", EventArgs.Empty);
             Assert.Equal(55, board.test_duty);
-            Assert.Equal("55", C<Label>(form, "ltrDuty").Text);
+            Assert.Equal("55", Field<Label>(form, "ltrDuty").Text);
             Click(form, "bTest3");
             Assert.Equal(4, board.test);
             Click(form, "bTest4");
@@ -297,25 +297,25 @@ public class FormTests
         {
             Click(form, "bT_Bipolar");
             Click(form, "bCycleStop");                  // stop before any start
-            var count = C<Label>(form, "lCycleCount");
-            var status = C<Label>(form, "lCycleStatus");
+            var count = Field<Label>(form, "lCycleCount");
+            var status = Field<Label>(form, "lCycleStatus");
             var ui = Thread.CurrentThread;
             bool offThread = false;
             count.TextChanged += (s, e) => offThread |= Thread.CurrentThread != ui;
-            C<NumericUpDown>(form, "udCycleTon").Value = 0.1M;
-            C<NumericUpDown>(form, "udCycleToff").Value = 0.1M;
-            C<NumericUpDown>(form, "udMaxCycles").Value = 3;
+            Field<NumericUpDown>(form, "udCycleTon").Value = 0.1M;
+            Field<NumericUpDown>(form, "udCycleToff").Value = 0.1M;
+            Field<NumericUpDown>(form, "udMaxCycles").Value = 3;
             Click(form, "bCycleStart");
-            Assert.False(C<GroupBox>(form, "gbTest").Enabled);
+            Assert.False(Field<GroupBox>(form, "gbTest").Enabled);
             Pump(() => status.Text == "Cyclic test stopped");
             Assert.Equal("3", count.Text);
             Assert.False(offThread);                    // the count is shown from the form's thread
-            Assert.True(C<GroupBox>(form, "gbTest").Enabled);
+            Assert.True(Field<GroupBox>(form, "gbTest").Enabled);
             Assert.False(board.output[1] || board.output[2]);
             Raise(count, "OnDoubleClick", EventArgs.Empty);
             Assert.Equal("0", count.Text);
 
-            C<NumericUpDown>(form, "udCycleToff").Value = 5;
+            Field<NumericUpDown>(form, "udCycleToff").Value = 5;
             Click(form, "bCycleStart");
             Pump(() => count.Text == "1" && !board.output[1]);
             Click(form, "bCycleStop");
@@ -342,7 +342,7 @@ public class FormTests
             Click(form, "bTimerStart");
             Assert.True(board.cam_running);
             Click(form, "bTimerStart");                 // started again while running: an error
-            var errors = C<Label>(form, "lHScamErr");
+            var errors = Field<Label>(form, "lHScamErr");
             Assert.Equal("1", errors.Text);
             Raise(errors, "OnClick", EventArgs.Empty);
             Assert.Equal("0", errors.Text);
@@ -352,7 +352,7 @@ public class FormTests
             Assert.Equal('h', board.cam_last);
             Click(form, "bHStest");
             Assert.Equal('t', board.cam_last);
-            var brightness = C<TrackBar>(form, "trBrightness");
+            var brightness = Field<TrackBar>(form, "trBrightness");
             brightness.Value = 5;
             Raise(brightness, "OnScroll", EventArgs.Empty);
             Assert.Equal(6, board.brightness);
@@ -369,7 +369,7 @@ public class FormTests
             var close = new System.Windows.Forms.Timer { Interval = 200 };
             close.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != form).ToList().ForEach(f => f.Close());
             close.Start();
-            C<CheckBox>(form, "cHScamOn").Checked = true;
+            Field<CheckBox>(form, "cHScamOn").Checked = true;
             close.Stop();
             Click(form, "bStart1");
             Assert.Equal('m', board.cam_last);
@@ -385,7 +385,7 @@ public class FormTests
     {
         using (var form = Open())
         {
-            var panel = C<Panel>(form, "panel_Img");
+            var panel = Field<Panel>(form, "panel_Img");
             Raise(form, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.F8));
             Assert.True(panel.Visible);
             Assert.NotNull(panel.BackgroundImage);
